@@ -22,7 +22,7 @@ namespace AspectableTypes
         }
 
         [AspectableMef.INPC]
-        public string Name { get; set; }
+        public virtual string Name { get; set; }
 
         public Guid Guid { get; private set; }
 
@@ -32,7 +32,7 @@ namespace AspectableTypes
         private DateTime timeLast = DateTime.Now;
 
         [AspectableMef.Log]
-        public void LoggedMethod(DateTime dt)
+        public virtual void LoggedMethod(DateTime dt)
         {
             timeLast = dt;
         }
@@ -42,13 +42,13 @@ namespace AspectableTypes
         /// </summary>
         [AspectableMef.Security(Privilege = "somePriv1", Role = "dealer1")]
         [AspectableMef.Security(Privilege = "somePriv2", Role = "authoriser")]
-        public void BadSecurityMethod()
+        public virtual void BadSecurityMethod()
         {
             MessageBox.Show("BadSecurityMethodCommand");
         }
 
         [AspectableMef.Security(Privilege = "privilege3", Role = "role0")]
-        public void GoodSecurityMethod()
+        public virtual void GoodSecurityMethod()
         {
             MessageBox.Show("GoodSecurityMethodCommand");
         }
